@@ -1515,7 +1515,10 @@ namespace TeltaTro
 						else
 						{
 							if (element.innerText.Trim().Length == 0)
+							{
+								bDropBoxFound = false;
 								break;
+							}
 							else
 								element.outerText = "";
 						}
@@ -1523,8 +1526,8 @@ namespace TeltaTro
 				}
 
 				// When the box was found but no option matched, the outer loop rescans instead of
-				// returning. Only a pass that finds no candidate ends the method with an empty
-				// string.
+				// returning. Only a pass that finds no candidate, or reaches a selected option with
+				// blank text, ends the method with an empty string.
 				if (bDropBoxFound)
 				{
 					WriteCaptureLogMessage("Could not find options '" + sSelectedValue + "', '" + sFilter + "'", 0);
@@ -1587,15 +1590,19 @@ namespace TeltaTro
 						else
 						{
 							if (element.innerText.Trim().Length == 0)
+							{
+								bDropBoxFound = false;
 								break;
+							}
 							else
 								element.outerText = "";
 						}
 					}
 				}
 
-				// The loop ends only when a pass finds no selected option whose parent names the
-				// box. A match ends it earlier by returning the option's innerHTML.
+				// The loop ends when a pass finds no selected option whose parent names the box, or
+				// reaches a selected option with blank text. A match ends it earlier by returning
+				// the option's innerHTML.
 				if (!bDropBoxFound)
 					break;
 			}
@@ -1629,8 +1636,9 @@ namespace TeltaTro
 				IHTMLDocument4 document = ((DispHTMLSelectElement)selectElement).document as IHTMLDocument4;
 				object oEvent = null;
 				object eventObj = document.CreateEventObject(ref oEvent);
-				// The event object is fired on the select's document under EventName.
-				document.FireEvent(EventName, ref eventObj);
+				// The event object is fired on the select itself under EventName, so the select's
+				// handler runs.
+				((IHTMLElement3)selectElement).FireEvent(EventName, ref eventObj);
 
 				if (bWait)
 					WaitForPage();
