@@ -34,8 +34,16 @@ namespace TeltaTro
 
 		~IeDriver()
 		{
-			// Also closes the browser when the driver is finalized.
-			ieMain.Quit();
+			// Also closes the browser when the driver is finalized. A browser that has already
+			// quit or been closed fails the call; that failure is let go here, where it would end
+			// the process.
+			try
+			{
+				ieMain.Quit();
+			}
+			catch (System.Runtime.InteropServices.COMException)
+			{
+			}
 		}
 
 		public void InitializeCaptureLog(XmlTextWriter XmlCaptureWriter)

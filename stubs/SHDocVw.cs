@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using AngleSharp;
@@ -62,6 +63,7 @@ namespace SHDocVw
 		private volatile bool bBusy = false;
 		private volatile tagREADYSTATE eReadyState = tagREADYSTATE.READYSTATE_UNINITIALIZED;
 		private bool bVisible = false;
+		private bool bQuit = false;
 
 		// Each load gets the next number; a load that finishes after a newer one started, or
 		// after Stop, is dropped.
@@ -149,8 +151,15 @@ namespace SHDocVw
 			}
 		}
 
+		//
+		// A window that has quit is gone, so quitting it again fails as a call to a COM server
+		// that has ended does
+		//
 		public void Quit()
 		{
+			if (bQuit)
+				throw new COMException("The browser window has quit");
+			bQuit = true;
 			Stop();
 			Client.Dispose();
 		}

@@ -67,13 +67,16 @@ namespace TeltaTro.Tests
 			Assert.NotEqual(0, Driver.GetIeHandle());
 			Assert.NotEqual(Driver.GetIeHandle(), Other.GetIeHandle());
 			Other.Quit();
+			// The finalizer of a driver whose window has quit must not bring the process down
+			new System.Action(() => new IeDriver().Quit())();
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
 			Driver.MakeVisible(true);
 			Server.Pages["/hang"] = "never";
 			Driver.NavigateToUrl(Server.Root + "/hang");
 			Assert.False(Driver.CheckAndWaitForPageRefresh(0));
 			Driver.Stop();
 			Assert.True(Driver.CheckAndWaitForPageRefresh(0));
-			Driver.Quit();
 		}
 
 		[Fact]
