@@ -24,6 +24,8 @@ namespace TeltaTro
 		public XmlTextWriter IedXmlCaptureWriter = null;
 
 		private bool bWaitTimerCanceled = false;
+		// The wait timers write from thread-pool threads, and all drivers share the activity file
+		private static readonly object ActivityFileLock = new object();
 
 		public IeDriver()
 		{
@@ -56,23 +58,29 @@ namespace TeltaTro
 			// InitializeCaptureLog must be called before any method that logs, because the writer
 			// is dereferenced here.
 			string sTimestamp = "[" + DateTime.Now.ToLongTimeString() + "] ";
-			IedXmlCaptureWriter.WriteElementString(IED_LOG_MESSAGE, sTimestamp + szLogMessage);
-			// Flushed after each entry so the log on disk is complete up to the last step.
-			IedXmlCaptureWriter.Flush();
+			lock (IedXmlCaptureWriter)
+			{
+				IedXmlCaptureWriter.WriteElementString(IED_LOG_MESSAGE, sTimestamp + szLogMessage);
+				// Flushed after each entry so the log on disk is complete up to the last step.
+				IedXmlCaptureWriter.Flush();
+			}
 		}
 
 		public void WriteActivityFile(string szMessage)
 		{
 			// Writes only when the file is absent. An existing file is left untouched, so its
 			// first message stays until the file is removed.
-			if (!File.Exists(IED_ACTIVITY_FILE))
+			lock (ActivityFileLock)
 			{
-				XmlTextWriter XmlActivityWriter = new XmlTextWriter(IED_ACTIVITY_FILE, null);
-				XmlActivityWriter.Formatting = Formatting.Indented;
+				if (!File.Exists(IED_ACTIVITY_FILE))
+				{
+					XmlTextWriter XmlActivityWriter = new XmlTextWriter(IED_ACTIVITY_FILE, null);
+					XmlActivityWriter.Formatting = Formatting.Indented;
 
-				XmlActivityWriter.WriteElementString(IED_ACTIVITY_MESSAGE, szMessage);
+					XmlActivityWriter.WriteElementString(IED_ACTIVITY_MESSAGE, szMessage);
 
-				XmlActivityWriter.Close();
+					XmlActivityWriter.Close();
+				}
 			}
 		}
 
@@ -226,11 +234,18 @@ namespace TeltaTro
 			tWaitTimer.Interval = 5000; // Every 5 seconds
 			tWaitTimer.Start();
 
-			do
+			// The timer is stopped even when reading the browser fails, as it does once the
+			// browser is closed.
+			try
 			{
-			} while ((ieMain.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE) || ieMain.Busy);
-
-			tWaitTimer.Stop();
+				do
+				{
+				} while ((ieMain.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE) || ieMain.Busy);
+			}
+			finally
+			{
+				tWaitTimer.Stop();
+			}
 
 			WriteCaptureLogMessage("IE Driver method WaitForPageLoad() complete", 0);
 		}
@@ -242,6 +257,9 @@ namespace TeltaTro
 		public bool WaitForPage()
 		{
 			WriteCaptureLogMessage("IE Driver method WaitForPage() accessed", 0);
+			// A cancel timer that elapsed just as the last wait ended may have set the flag after
+			// that wait returned.
+			bWaitTimerCanceled = false;
 
 			// 5 second iteration - This method's purpose is to provide meaningful feedback until the
 			// page loads
@@ -262,24 +280,31 @@ namespace TeltaTro
 			tCancel.Start();
 
 			// The 60 second timer sets bWaitTimerCanceled from a thread-pool thread. This loop
-			// polls the flag, so a cancel is seen on the next check while IE is still busy.
-			while ((ieMain.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE) || ieMain.Busy)
+			// polls the flag, so a cancel is seen on the next check while IE is still busy. Both
+			// timers are stopped even when reading the browser fails, as it does once the browser
+			// is closed.
+			try
 			{
-				if (bWaitTimerCanceled == true)
+				while ((ieMain.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE) || ieMain.Busy)
 				{
-					tWaitTimer.Stop();
-					tCancel.Stop();
-					// The flag is cleared before returning so the next call does not start out
-					// canceled.
-					bWaitTimerCanceled = false;
+					if (bWaitTimerCanceled == true)
+					{
+						tWaitTimer.Stop();
+						tCancel.Stop();
+						// The flag is cleared before returning so the next call does not start out
+						// canceled.
+						bWaitTimerCanceled = false;
 
-					WriteCaptureLogMessage("IE Driver method WaitForPage() canceled", 0);
-					return false;
+						WriteCaptureLogMessage("IE Driver method WaitForPage() canceled", 0);
+						return false;
+					}
 				}
 			}
-
-			tWaitTimer.Stop();
-			tCancel.Stop();
+			finally
+			{
+				tWaitTimer.Stop();
+				tCancel.Stop();
+			}
 
 			WriteCaptureLogMessage("IE Driver method WaitForPage() complete", 0);
 			return true;
@@ -1313,9 +1338,16 @@ namespace TeltaTro
 			// Write text file from the full document
 			//
 			StreamWriter sw= new StreamWriter(FilePathName);
-			// StreamWriter(path) overwrites an existing file. Only the body's text is written.
-			sw.Write(doc.body.innerText);
-			sw.Close();
+			// StreamWriter(path) overwrites an existing file. Only the body's text is written. The
+			// file is closed even when the body cannot be read.
+			try
+			{
+				sw.Write(doc.body.innerText);
+			}
+			finally
+			{
+				sw.Close();
+			}
 			WriteCaptureLogMessage("IE Driver method CreateTextFileFromDocument() complete", 0);
 		}
 
@@ -1332,9 +1364,15 @@ namespace TeltaTro
 			//
 			StreamWriter sw = new StreamWriter(FilePathName);
 			// Only the body's innerHTML is written, so the head and the BODY tag itself are left
-			// out.
-			sw.Write(doc.body.innerHTML);
-			sw.Close();
+			// out. The file is closed even when the body cannot be read.
+			try
+			{
+				sw.Write(doc.body.innerHTML);
+			}
+			finally
+			{
+				sw.Close();
+			}
 			WriteCaptureLogMessage("IE Driver method CreateHtmlFileFromDocument() complete", 0);
 		}
 
