@@ -171,10 +171,10 @@ namespace TeltaTro
 			string sCurrentName = "";
 			// Missing.Value leaves the target frame, post data and headers at their defaults.
 			object myNull = System.Reflection.Missing.Value;
-			object URL = (object)sUrl;
+			object URL = sUrl;
 			// Flag 0 means none of the BrowserNavConstants bits: same window, normal history and
 			// cache.
-			object nav = (object)(BrowserNavConstants)0;
+			object nav = (BrowserNavConstants)0;
 
 			WriteCaptureLogMessage("Attempting to access URL '" + sUrl + "'", 0);
 			ieMain.Navigate2(ref URL, ref nav, ref myNull, ref myNull, ref myNull);
@@ -210,8 +210,8 @@ namespace TeltaTro
 		public void NavigateToUrl(string sUrl)
 		{
 			WriteCaptureLogMessage("IE Driver method simple NavigateToUrl() accessed", 0);
-			object URL = (object)sUrl;
-			object nav = (object)(BrowserNavConstants)0;
+			object URL = sUrl;
+			object nav = (BrowserNavConstants)0;
 			object myNull = System.Reflection.Missing.Value;
 
 			WriteCaptureLogMessage("Attempting to access URL '" + sUrl + "'", 0);
@@ -1711,7 +1711,7 @@ namespace TeltaTro
 			// Get the current HTML document
 			//
 			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
-			IHTMLWindow2 window = doc.parentWindow as IHTMLWindow2;
+			IHTMLWindow2 window = doc.parentWindow;
 			window.execScript(ScriptToExecute, "javascript");
 			if (bWait)
 				WaitForPage();
