@@ -544,10 +544,6 @@ namespace TeltaTro
 		public string EditboxGet(string EditboxName)
 		{
 			WriteCaptureLogMessage("IE Driver method EditboxGet() accessed", 0);
-			//
-			// Get the current HTML document
-			//
-			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
 			HTMLInputElement tbElement = GetElement(EditboxName);
 			WriteCaptureLogMessage("Retrieved value '" + tbElement.value + "' from edit box '" + EditboxName + "'", 0);
 
@@ -558,10 +554,6 @@ namespace TeltaTro
 		public void EditboxSet(string EditboxName, string Value)
 		{
 			WriteCaptureLogMessage("IE Driver method EditboxSet() accessed", 0);
-			//
-			// Get the current HTML document
-			//
-			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
 			HTMLInputElement tbElement = GetElement(EditboxName);
 
 			WriteCaptureLogMessage("Setting focus on edit box '" + EditboxName + "'", 0);
@@ -584,10 +576,6 @@ namespace TeltaTro
 		public void EditboxClickAndSet(string EditboxName, string Value)
 		{
 			WriteCaptureLogMessage("IE Driver method EditboxClickAndSet() accessed", 0);
-			//
-			// Get the current HTML document
-			//
-			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
 			HTMLInputElement tbElement = GetElement(EditboxName);
 
 			WriteCaptureLogMessage("Clicking edit box '" + EditboxName + "'", 0);
@@ -1720,11 +1708,6 @@ namespace TeltaTro
 		public void ExecuteCommand(string CommandToExecute, bool bWait)
 		{
 			//
-			// Allocate the required objects for this method invocation
-			//
-			object _null = null;
-
-			//
 			// Get the current HTML document
 			//
 			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
@@ -1732,7 +1715,7 @@ namespace TeltaTro
 			//
 			// Invoke the command method
 			//
-			doc.execCommand(CommandToExecute, false, _null);
+			doc.execCommand(CommandToExecute, false, null);
 			// execCommand runs with no UI and a null value argument.
 			if (bWait)
 				WaitForPage();
@@ -1741,10 +1724,6 @@ namespace TeltaTro
 		public void OpenUrl(string sUrlToOpen, bool bWait)
 		{
 			//
-			// Allocate the required objects for this method invocation
-			//
-			object _null = null;
-			//
 			// Get the current HTML document
 			//
 			IHTMLDocument2 doc = ieMain.Document as IHTMLDocument2;
@@ -1752,7 +1731,7 @@ namespace TeltaTro
 			//
 			// Open a url for the document
 			//
-			doc.open(sUrlToOpen, _null, _null, _null);
+			doc.open(sUrlToOpen, null, null, null);
 			if (bWait)
 				WaitForPage();
 		}
@@ -2248,7 +2227,6 @@ namespace TeltaTro
 				//
 				if (element.tagName.ToUpper().Equals("A"))
 				{
-					string sAElement = element.outerHTML;
 					string sNameElement = element.innerHTML;
 					foreach (string sFileType in sFileTypes)
 					{
@@ -2292,10 +2270,8 @@ namespace TeltaTro
 			bool 
 				AnchorFound = false;
 			string
-				sAElement = "",
 				sANameElement = "",
 				sTextName = "",
-				sTDElement = "",
 				sTDNameElement = "";
 
 			// doc.all lists elements in document order with each parent before its children, so a
@@ -2308,7 +2284,6 @@ namespace TeltaTro
 				//
 				if ((element.tagName.ToUpper().Equals("A")) && (!AnchorFound))
 				{
-					sAElement = element.outerHTML;
 					sANameElement = element.innerHTML;
 					sTextName = element.innerText;
 					foreach (string sFileType in sFileTypes)
@@ -2332,7 +2307,6 @@ namespace TeltaTro
 					// "x.835", A "y.835", TD "0105" with range "0105" stores only the text of x.
 					if (AnchorFound)
 					{
-						sTDElement = element.outerHTML;
 						sTDNameElement = element.innerHTML;
 						foreach (string sRangeItem in sRange)
 						{
@@ -2345,10 +2319,8 @@ namespace TeltaTro
 								}
 							}
 						}
-						sAElement = "";
 						sANameElement = "";
 						sTextName = "";
-						sTDElement = "";
 						sTDNameElement = "";
 						AnchorFound = false;
 					}
@@ -2576,7 +2548,6 @@ namespace TeltaTro
 		{
 			IHTMLDocument2 doc;
 			IHTMLFrameBase fb;
-			object IWeb;
 
 			doc = ieMain.Document as IHTMLDocument2;
 			// Each name is looked up in the document of the frame found before it, so the list
@@ -2584,9 +2555,8 @@ namespace TeltaTro
 			foreach (string sFrame in FrameList)
 			{
 				fb = doc.all.item(sFrame, 0) as IHTMLFrameBase;
-				IWeb = fb;
 				// The frame element is cast to IWebBrowser2 to reach the document it hosts.
-				doc = (IHTMLDocument2)((IWebBrowser2)IWeb).Document;
+				doc = (IHTMLDocument2)((IWebBrowser2)fb).Document;
 			}
 
 			return doc;
