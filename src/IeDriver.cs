@@ -170,14 +170,14 @@ namespace TeltaTro
 			string sCurrentUrl = ""; 
 			string sCurrentName = "";
 			// Missing.Value leaves the target frame, post data and headers at their defaults.
-			object myNull = System.Reflection.Missing.Value;
+			object oMissing = System.Reflection.Missing.Value;
 			object URL = sUrl;
 			// Flag 0 means none of the BrowserNavConstants bits: same window, normal history and
 			// cache.
 			object nav = (BrowserNavConstants)0;
 
 			WriteCaptureLogMessage("Attempting to access URL '" + sUrl + "'", 0);
-			ieMain.Navigate2(ref URL, ref nav, ref myNull, ref myNull, ref myNull);
+			ieMain.Navigate2(ref URL, ref nav, ref oMissing, ref oMissing, ref oMissing);
 			if (bWait == true)
 				bisLoaded = WaitForPage();
 
@@ -212,10 +212,10 @@ namespace TeltaTro
 			WriteCaptureLogMessage("IE Driver method simple NavigateToUrl() accessed", 0);
 			object URL = sUrl;
 			object nav = (BrowserNavConstants)0;
-			object myNull = System.Reflection.Missing.Value;
+			object oMissing = System.Reflection.Missing.Value;
 
 			WriteCaptureLogMessage("Attempting to access URL '" + sUrl + "'", 0);
-			ieMain.Navigate2(ref URL, ref nav, ref myNull, ref myNull, ref myNull);
+			ieMain.Navigate2(ref URL, ref nav, ref oMissing, ref oMissing, ref oMissing);
 			WriteCaptureLogMessage("IE Driver method simple NavigateToUrl() complete", 0);
 		}
 
